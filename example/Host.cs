@@ -1,6 +1,8 @@
 using BepInEx;
 using BepInEx.Bootstrap;
+using EntityStates.Railgunner.Scope;
 using RailgunnerTweaks;
+using RoR2;
 using UnityEngine;
 
 namespace Example
@@ -13,6 +15,9 @@ namespace Example
     {
         public const string RiskOfOptionsGUID = "com.rune580.riskofoptions";
 
+        /// <summary>Seconds per frame: four frames make the default ZoomTransitionTime of 0.1 s.</summary>
+        public const float FrameTime = 0.025f;
+
         /// <summary>Lists Risk of Options among the loaded plug-ins if asked, then creates the plug-in on a GameObject, as the chainloader does.</summary>
         public static RailgunnerTweaksPlugin StartPlugin(string configPath, bool withRiskOfOptions)
         {
@@ -24,6 +29,37 @@ namespace Example
             }
 
             return new GameObject("BepInEx_Manager").AddComponent<RailgunnerTweaksPlugin>();
+        }
+    
+        /// <summary>A body with a 60 degree FOV and the state machine that runs its scope states.</summary>
+        public static EntityStateMachine CreateBody(string name, bool playerControlled = true, bool authority = true)
+        {
+            GameObject body = new GameObject(name);
+            body.AddComponent<CharacterBody>().isPlayerControlled = playerControlled;
+            body.AddComponent<CameraTargetParams>().cameraParams = new CharacterCameraParams { data = CharacterCameraParamsData.basic };
+            EntityStateMachine machine = body.AddComponent<EntityStateMachine>();
+            machine.hasAuthority = authority;
+            return machine;
+        }
+
+        public static void RunFrames(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                MonoBehaviour.RunFrame(FrameTime);
+            }
+        }
+
+        /// <summary>One frame with the mouse wheel moved by the given notches, up if positive.</summary>
+        public static void Scroll(float notches)
+        {
+            Input.mouseScrollDelta = new Vector2(0f, notches);
+            RunFrames(1);
+        }
+
+        public static float OverrideFov(BaseScopeState state)
+        {
+            return state.cameraParamsOverrideHandle.target.cameraParamsData.fov.value;
         }
     }
 }
