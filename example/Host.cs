@@ -3,6 +3,7 @@ using BepInEx.Bootstrap;
 using EntityStates.Railgunner.Scope;
 using RailgunnerTweaks;
 using RoR2;
+using RoR2.CameraModes;
 using UnityEngine;
 
 namespace Example
@@ -60,6 +61,16 @@ namespace Example
         public static float OverrideFov(BaseScopeState state)
         {
             return state.cameraParamsOverrideHandle.target.cameraParamsData.fov.value;
+        }
+
+        /// <summary>The look input that a camera mode hands on for one frame, the previous frame's FOV being the current one.</summary>
+        public static Vector2 CollectLookInput(CameraTargetParams targetParams, Vector2 rawLookInput)
+        {
+            CameraModeBase.CameraModeContext context = default;
+            context.targetInfo.targetParams = targetParams;
+            context.cameraInfo.previousCameraState.fov = targetParams.currentCameraParamsData.fov.value;
+            new CameraModeBase { rawLookInput = rawLookInput }.CollectLookInput(in context, out CameraModeBase.CollectLookInputResult result);
+            return result.lookInput;
         }
     }
 }
