@@ -4,6 +4,7 @@ using EntityStates.Railgunner.Scope;
 using RailgunnerTweaks;
 using RoR2;
 using RoR2.CameraModes;
+using RoR2.UI;
 using UnityEngine;
 
 namespace Example
@@ -71,6 +72,28 @@ namespace Example
             context.cameraInfo.previousCameraState.fov = targetParams.currentCameraParamsData.fov.value;
             new CameraModeBase { rawLookInput = rawLookInput }.CollectLookInput(in context, out CameraModeBase.CollectLookInputResult result);
             return result.lookInput;
+        }
+
+        /// <summary>
+        /// A crosshair with the parts of Railgunner's, "Flavor, Unknown" a level down, created as the game instantiates it:
+        /// the parts exist before CrosshairController.Awake runs. The callback may change a part first.
+        /// </summary>
+        public static GameObject CreateCrosshair(string name, System.Action<GameObject> beforeAwake = null)
+        {
+            GameObject crosshair = new GameObject(name);
+            AddChild(crosshair.transform, "Flavor, Ready");
+            AddChild(AddChild(crosshair.transform, "Frame"), "Flavor, Unknown");
+            AddChild(AddChild(crosshair.transform, "Available"), "Outline");
+            beforeAwake?.Invoke(crosshair);
+            crosshair.AddComponent<CrosshairController>();
+            return crosshair;
+        }
+
+        private static Transform AddChild(Transform parent, string name)
+        {
+            Transform child = new GameObject(name).transform;
+            child.SetParent(parent);
+            return child;
         }
     }
 }

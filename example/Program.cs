@@ -25,6 +25,13 @@ Host.Scroll(-1f);
 Host.RunFrames(5);
 Console.WriteLine($"Look input (10, 4) scoped at 4x: {Host.CollectLookInput(railgunner.GetComponent<CameraTargetParams>(), new Vector2(10f, 4f))}");
 
+// Crosshair hiding: the heavy scope's crosshair as the game creates it, and each part's CanvasGroup after Awake.
+foreach (Transform part in Host.CreateCrosshair("RailgunnerScopeCrosshairHeavy(Clone)").transform.GetComponentsInChildren<Transform>(true))
+{
+    CanvasGroup group = part.GetComponent<CanvasGroup>();
+    Console.WriteLine($"Crosshair part '{part.name}': {(group ? $"alpha {group.alpha}" : "no CanvasGroup")}");
+}
+
 BaseScopeState Enter(BaseScopeState state)
 {
     state.scopeFov = vanillaHeavyScopeFov;
