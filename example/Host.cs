@@ -2,6 +2,8 @@ using BepInEx;
 using BepInEx.Bootstrap;
 using EntityStates.Railgunner.Scope;
 using RailgunnerTweaks;
+using RiskOfOptions;
+using RiskOfOptions.Options;
 using RoR2;
 using RoR2.CameraModes;
 using RoR2.UI;
@@ -94,6 +96,12 @@ namespace Example
             Transform child = new GameObject(name).transform;
             child.SetParent(parent);
             return child;
+        }
+
+        /// <summary>The option on Risk of Options' page for the setting of this key.</summary>
+        public static T FindOption<T>(string key) where T : BaseOption
+        {
+            return (T)ModSettingsManager.options.Find(option => option.Entry.Key == key);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using EntityStates.Railgunner.Scope;
 using Example;
+using RiskOfOptions.Options;
 using RoR2;
 using UnityEngine;
 
@@ -31,6 +32,13 @@ foreach (Transform part in Host.CreateCrosshair("RailgunnerScopeCrosshairHeavy(C
     CanvasGroup group = part.GetComponent<CanvasGroup>();
     Console.WriteLine($"Crosshair part '{part.name}': {(group ? $"alpha {group.alpha}" : "no CanvasGroup")}");
 }
+
+// Settings: variable zoom turned off the way a player does, through its checkbox on Risk of Options' page, then on
+// again, which leaves the saved settings as they were.
+CheckBoxOption enableVariableZoom = Host.FindOption<CheckBoxOption>("EnableVariableZoom");
+enableVariableZoom.configEntry.Value = false;
+Console.WriteLine($"Active scope FOV with variable zoom off: {Host.OverrideFov(active):F2}");
+enableVariableZoom.configEntry.Value = true;
 
 BaseScopeState Enter(BaseScopeState state)
 {

@@ -54,11 +54,12 @@ namespace RiskOfOptions.Options
         public abstract ConfigEntryBase Entry { get; }
     }
 
-    public class CheckBoxOption : BaseOption
+    /// <summary>An option that shows and sets one config entry.</summary>
+    public abstract class ConfigOption<T> : BaseOption
     {
-        public readonly ConfigEntry<bool> configEntry;
+        public readonly ConfigEntry<T> configEntry;
 
-        public CheckBoxOption(ConfigEntry<bool> configEntry)
+        protected ConfigOption(ConfigEntry<T> configEntry)
         {
             this.configEntry = configEntry;
         }
@@ -66,31 +67,28 @@ namespace RiskOfOptions.Options
         public override ConfigEntryBase Entry => configEntry;
     }
 
-    public class StepSliderOption : BaseOption
+    public class CheckBoxOption : ConfigOption<bool>
     {
-        public readonly ConfigEntry<float> configEntry;
+        public CheckBoxOption(ConfigEntry<bool> configEntry) : base(configEntry) { }
+    }
+
+    public class StepSliderOption : ConfigOption<float>
+    {
         public readonly StepSliderConfig config;
 
-        public StepSliderOption(ConfigEntry<float> configEntry, StepSliderConfig config)
+        public StepSliderOption(ConfigEntry<float> configEntry, StepSliderConfig config) : base(configEntry)
         {
-            this.configEntry = configEntry;
             this.config = config;
         }
-
-        public override ConfigEntryBase Entry => configEntry;
     }
 
-    public class IntSliderOption : BaseOption
+    public class IntSliderOption : ConfigOption<int>
     {
-        public readonly ConfigEntry<int> configEntry;
         public readonly IntSliderConfig config;
 
-        public IntSliderOption(ConfigEntry<int> configEntry, IntSliderConfig config)
+        public IntSliderOption(ConfigEntry<int> configEntry, IntSliderConfig config) : base(configEntry)
         {
-            this.configEntry = configEntry;
             this.config = config;
         }
-
-        public override ConfigEntryBase Entry => configEntry;
     }
 }
