@@ -34,7 +34,7 @@ namespace Example
 
             return new GameObject("BepInEx_Manager").AddComponent<RailgunnerTweaksPlugin>();
         }
-    
+
         /// <summary>A body with a 60 degree FOV and the state machine that runs its scope states.</summary>
         public static EntityStateMachine CreateBody(string name, bool playerControlled = true, bool authority = true)
         {
