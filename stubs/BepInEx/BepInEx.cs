@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using BepInEx.Bootstrap;
@@ -270,19 +271,11 @@ namespace BepInEx.Configuration
         public void Save()
         {
             StringBuilder text = new StringBuilder();
-            List<string> sections = new List<string>();
-            foreach (ConfigEntryBase entry in entries)
+            // GroupBy keeps the sections, and the entries in each, in the order they were bound.
+            foreach (IGrouping<string, ConfigEntryBase> section in entries.GroupBy(entry => entry.Section))
             {
-                if (!sections.Contains(entry.Section))
-                {
-                    sections.Add(entry.Section);
-                }
-            }
-
-            foreach (string section in sections)
-            {
-                text.Append('[').Append(section).AppendLine("]").AppendLine();
-                foreach (ConfigEntryBase entry in entries.FindAll(e => e.Section == section))
+                text.Append('[').Append(section.Key).AppendLine("]").AppendLine();
+                foreach (ConfigEntryBase entry in section)
                 {
                     text.Append("## ").AppendLine(entry.Description.Description);
                     text.Append(entry.Key).Append(" = ").AppendLine(Convert.ToString(entry.BoxedValue, CultureInfo.InvariantCulture)).AppendLine();
