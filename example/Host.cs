@@ -22,6 +22,9 @@ namespace Example
         /// <summary>Seconds per frame: four frames make the default ZoomTransitionTime of 0.1 s.</summary>
         public const float FrameTime = 0.025f;
 
+        /// <summary>The vanilla FOV that the host gives each scope state: the heavy scope's 3.6x at 60 degrees.</summary>
+        public const float VanillaScopeFov = 18.22f;
+
         /// <summary>Lists Risk of Options among the loaded plug-ins if asked, then creates the plug-in on a GameObject, as the chainloader does.</summary>
         public static RailgunnerTweaksPlugin StartPlugin(string configPath, bool withRiskOfOptions)
         {
@@ -44,6 +47,14 @@ namespace Example
             EntityStateMachine machine = body.AddComponent<EntityStateMachine>();
             machine.hasAuthority = authority;
             return machine;
+        }
+
+        /// <summary>Gives the scope state its vanilla FOV and enters it, leaving the machine's current state.</summary>
+        public static T Enter<T>(EntityStateMachine machine, T state) where T : BaseScopeState
+        {
+            state.scopeFov = VanillaScopeFov;
+            machine.SetState(state);
+            return state;
         }
 
         public static void RunFrames(int count)

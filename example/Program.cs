@@ -10,10 +10,9 @@ using UnityEngine;
 Host.StartPlugin(Path.Combine("BepInEx", "config"), withRiskOfOptions: true);
 
 // Variable zoom: the heavy scope's wind-up, then its active state scrolled up a notch, easing over the next frames.
-const float vanillaHeavyScopeFov = 18.22f;
 EntityStateMachine railgunner = Host.CreateBody("RailgunnerBody(Clone)");
-Console.WriteLine($"Heavy wind-up FOV: {Host.OverrideFov(Enter(new WindUpScopeHeavy())):F2}");
-BaseScopeState active = Enter(new ActiveScopeHeavy());
+Console.WriteLine($"Heavy wind-up FOV: {Host.OverrideFov(Host.Enter(railgunner, new WindUpScopeHeavy())):F2}");
+BaseScopeState active = Host.Enter(railgunner, new ActiveScopeHeavy());
 Host.Scroll(1f);
 for (int frame = 1; frame <= 5; frame++)
 {
@@ -39,10 +38,3 @@ CheckBoxOption enableVariableZoom = Host.FindOption<CheckBoxOption>("EnableVaria
 enableVariableZoom.configEntry.Value = false;
 Console.WriteLine($"Active scope FOV with variable zoom off: {Host.OverrideFov(active):F2}");
 enableVariableZoom.configEntry.Value = true;
-
-BaseScopeState Enter(BaseScopeState state)
-{
-    state.scopeFov = vanillaHeavyScopeFov;
-    railgunner.SetState(state);
-    return state;
-}

@@ -21,7 +21,7 @@ namespace RailgunnerTweaks.Tests
         private static CameraTargetParams ScopedCamera(string bodyName, int frames = 1)
         {
             EntityStateMachine body = Host.CreateBody(bodyName);
-            body.SetState(new WindUpScopeHeavy { scopeFov = 18.22f });
+            Host.Enter(body, new WindUpScopeHeavy());
             Host.RunFrames(frames);
             return body.GetComponent<CameraTargetParams>();
         }

@@ -9,7 +9,6 @@ namespace RailgunnerTweaks.Tests
     /// <summary>A 60 degree Railgunner body's scope FOVs: 2x is 32.20, 3x 21.79, 4x 16.43, 5x 13.17, 8x 8.26, 10x 6.61.</summary>
     public class VariableZoomTests : PluginTest
     {
-        private const float VanillaFov = 18.22f;
         private readonly EntityStateMachine railgunner;
 
         public VariableZoomTests()
@@ -20,9 +19,7 @@ namespace RailgunnerTweaks.Tests
 
         private T Enter<T>(T state) where T : BaseScopeState
         {
-            state.scopeFov = VanillaFov;
-            railgunner.SetState(state);
-            return state;
+            return Host.Enter(railgunner, state);
         }
 
         private ActiveScopeHeavy ScopeIn()
@@ -90,7 +87,7 @@ namespace RailgunnerTweaks.Tests
 
             WindUpScopeHeavy windUp = Enter(new WindUpScopeHeavy());
             Host.RunFrames(1);
-            Assert.Equal(VanillaFov, Host.OverrideFov(windUp), 0.01);
+            Assert.Equal(Host.VanillaScopeFov, Host.OverrideFov(windUp), 0.01);
         }
 
         [Fact]
@@ -103,7 +100,7 @@ namespace RailgunnerTweaks.Tests
             Assert.Equal(13.17, Host.OverrideFov(active), 0.01);
 
             PluginConfig.EnableVariableZoom.Value = false;
-            Assert.Equal(VanillaFov, Host.OverrideFov(active), 0.01);
+            Assert.Equal(Host.VanillaScopeFov, Host.OverrideFov(active), 0.01);
             Assert.Contains("Variable zoom: disabled", Log);
         }
 
@@ -118,9 +115,7 @@ namespace RailgunnerTweaks.Tests
 
             foreach (EntityStateMachine other in new[] { Host.CreateBody("RailgunnerBody(Clone)", playerControlled: false), Host.CreateBody("RailgunnerBody(Clone)", authority: false) })
             {
-                WindUpScopeHeavy windUp = new WindUpScopeHeavy { scopeFov = VanillaFov };
-                other.SetState(windUp);
-                Assert.Equal(VanillaFov, Host.OverrideFov(windUp), 0.01);
+                Assert.Equal(Host.VanillaScopeFov, Host.OverrideFov(Host.Enter(other, new WindUpScopeHeavy())), 0.01);
             }
         }
 
