@@ -66,8 +66,8 @@ namespace RailgunnerTweaks
             ZoomTransitionTime = config.Bind(
                 GeneralSection,
                 nameof(ZoomTransitionTime),
-                ZoomStep,
-                new ConfigDescription("How long a zoom change takes, in seconds. 0 makes it instant.", new AcceptableValueRange<float>(0f, 1f)));
+                0.1f,
+                new ConfigDescription("How long a zoom change takes, in seconds. 0 makes it instant.", new AcceptableValueRange<float>(0f, MaxTransitionTime)));
 
             ZeroMonitorMatch = config.Bind(
                 GeneralSection,

@@ -4,7 +4,7 @@ using Path = System.IO.Path;
 namespace RailgunnerTweaks
 {
     [BepInPlugin(PluginGUID, PluginName, PluginVersion)]
-    [BepInDependency("com.rune580.riskofoptions", BepInDependency.DependencyFlags.SoftDependency)]
+    [BepInDependency(RiskOfOptionsCompat.PluginGUID, BepInDependency.DependencyFlags.SoftDependency)]
     public class RailgunnerTweaksPlugin : BaseUnityPlugin
     {
         public const string PluginAuthor = "Fentatra";

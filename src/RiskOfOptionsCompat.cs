@@ -39,9 +39,9 @@ namespace RailgunnerTweaks
 
             ModSettingsManager.AddOption(new CheckBoxOption(PluginConfig.EnableVariableZoom));
             ModSettingsManager.AddOption(new CheckBoxOption(PluginConfig.InvertScroll));
-            ModSettingsManager.AddOption(new StepSliderOption(PluginConfig.ZoomTransitionTime, new StepSliderConfig { min = 0f, max = 1f, increment = 0.05f }));
+            ModSettingsManager.AddOption(new StepSliderOption(PluginConfig.ZoomTransitionTime, new StepSliderConfig { min = 0f, max = PluginConfig.MaxTransitionTime, increment = 0.05f }));
             ModSettingsManager.AddOption(new CheckBoxOption(PluginConfig.ZeroMonitorMatch));
-            ModSettingsManager.AddOption(new IntSliderOption(PluginConfig.ScopedSensitivityPercent, new IntSliderConfig { min = 1, max = 100 }));
+            ModSettingsManager.AddOption(new IntSliderOption(PluginConfig.ScopedSensitivityPercent, new IntSliderConfig { min = PluginConfig.MinScopedSensitivity, max = PluginConfig.MaxScopedSensitivity }));
             ModSettingsManager.AddOption(new CheckBoxOption(PluginConfig.HideCrosshairFlavor));
             ModSettingsManager.AddOption(new CheckBoxOption(PluginConfig.HideDefaultScopeFrame));
 
@@ -62,7 +62,7 @@ namespace RailgunnerTweaks
             {
                 ModSettingsManager.AddOption(new CheckBoxOption(enabled[i]));
                 // Each zoom level slider spans 1 to 10 in 0.1 steps, so 91 positions.
-                ModSettingsManager.AddOption(new StepSliderOption(values[i], new StepSliderConfig { min = 1f, max = 10f, increment = 0.1f }));
+                ModSettingsManager.AddOption(new StepSliderOption(values[i], new StepSliderConfig { min = PluginConfig.MinZoom, max = PluginConfig.MaxZoom, increment = PluginConfig.ZoomStep }));
             }
         }
 

@@ -24,7 +24,7 @@ namespace RailgunnerTweaks
         {
             // One Harmony instance is kept for the feature's lifetime, so Unhook removes only this
             // postfix on the same id.
-            harmony ??= new Harmony("Fentatra.RailgunnerTweaks.ScopedSensitivity");
+            harmony ??= new Harmony($"{RailgunnerTweaksPlugin.PluginGUID}.{nameof(ScopedSensitivity)}");
             harmony.Patch(
                 CollectLookInput,
                 postfix: new HarmonyMethod(PostfixMethod));
