@@ -12,14 +12,14 @@ namespace RailgunnerTweaks
         /// </summary>
         public static float GetUnscopedFov(CameraTargetParams targetParams)
         {
-            CharacterCameraParamsData fov = CharacterCameraParamsData.basic;
+            CharacterCameraParamsData blended = CharacterCameraParamsData.basic;
             if (targetParams && targetParams.cameraParams)
             {
                 CharacterCameraParamsData data = targetParams.cameraParams.data;
-                CharacterCameraParamsData.Blend(ref data, ref fov, 1f);
+                CharacterCameraParamsData.Blend(ref data, ref blended, 1f);
             }
 
-            return fov.fov.value;
+            return blended.fov.value;
         }
     }
 }

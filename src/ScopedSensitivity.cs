@@ -62,11 +62,11 @@ namespace RailgunnerTweaks
             if (PluginConfig.ZeroMonitorMatch.Value)
             {
                 // 0% monitor match: scale by the ratio of the half-FOV tangents, scoped against unscoped
-                float previousFovRatio = previousFov * unscopedFov / currentFov;
-                float fovTangentRatio = Mathf.Tan(previousFov * 0.5f * Mathf.Deg2Rad) / Mathf.Tan(previousFovRatio * 0.5f * Mathf.Deg2Rad);
+                float previousUnscopedFov = previousFov * unscopedFov / currentFov;
+                float fovTangentRatio = Mathf.Tan(previousFov * 0.5f * Mathf.Deg2Rad) / Mathf.Tan(previousUnscopedFov * 0.5f * Mathf.Deg2Rad);
                 // Factors out the linear FOV ratio and applies the tangent ratio instead. In the
                 // example, tan(15°)/tan(30°) ≈ 0.464, times 60/30 = 2, gives about 0.93.
-                sensitivity *= previousFovRatio / previousFov * fovTangentRatio;
+                sensitivity *= previousUnscopedFov / previousFov * fovTangentRatio;
             }
 
             result.lookInput *= sensitivity;

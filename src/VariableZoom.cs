@@ -155,16 +155,14 @@ namespace RailgunnerTweaks
         {
             // Magnification below 1 is treated as 1, so the result is never wider than unscoped.
             magnification = Mathf.Max(magnification, 1f);
-            float overrideScale = sprintFovMultiplier;
             // sprintFovMultiplier scales the base FOV here and is divided back out of the result,
             // so the final camera FOV matches the magnified unscoped view while sprinting too.
-            float halfFov = CameraFov.GetUnscopedFov(targetParams) * overrideScale * 0.5f * Mathf.Deg2Rad;
+            float halfFov = CameraFov.GetUnscopedFov(targetParams) * sprintFovMultiplier * 0.5f * Mathf.Deg2Rad;
 
-            // Despite its name, this is the full FOV: twice the half-angle. For example, 60° at 2x
-            // gives 2·atan(tan 30°/2) ≈ 32.2°.
-            float newHalfFov = 2f * Mathf.Atan(Mathf.Tan(halfFov) / magnification) * Mathf.Rad2Deg;
+            // For example, 60° at 2x gives 2·atan(tan 30°/2) ≈ 32.2°.
+            float newFov = 2f * Mathf.Atan(Mathf.Tan(halfFov) / magnification) * Mathf.Rad2Deg;
 
-            return newHalfFov / overrideScale;
+            return newFov / sprintFovMultiplier;
         }
 
         /// <summary>The scope's zoom levels from its config, in ascending order.</summary>
